@@ -91,7 +91,7 @@ public class OreRock : MonoBehaviour
         if (cachedPool != null && cachedMainCamera != null)
         {
             Vector3 spawnPos = damageSpawnPoint != null ? damageSpawnPoint.position : transform.position;
-            FloatingText ft = cachedPool.Get();
+            FloatingDamageText ft = cachedPool.Get();
             ft.ShowDamage(damage, spawnPos, cachedMainCamera);
         }
 
