@@ -34,6 +34,9 @@ public class DiamondOreRock : OreRock
         for (int i = 0; i < count; i++)
         {
             DiamondBehaviour d = pool.Get();
+            // Thrown diamonds join the level, so a restart returns them to the pool and leaving the
+            // level takes them with it.
+            d.transform.SetParent(transform.parent);
             Vector3 offset = Random.insideUnitSphere * spawnRadius;
             // Flattening y keeps drops on the rock's ground plane; the radius then ranges from 0
             // to spawnRadius.

@@ -335,6 +335,8 @@ public class LevelManager : MonoBehaviour
                 // screen is covered.
                 currentSubLevelIndex++;
                 LoadSubLevel(currentWorldIndex, currentSubLevelIndex);
+                // The victory music of the finish gives way to the game music in the next sub-level.
+                SoundManager.Instance?.PlayMusic(SoundManager.MusicType.Game);
                 transitionOverlay.Hide(transitionDuration, () =>
                 {
                     timer.StartTimer(worlds[currentWorldIndex].subLevels[currentSubLevelIndex].timeLimit);

@@ -37,7 +37,12 @@ public class LevelRewardTracker : MonoBehaviour
         if (menuButton != null)
         {
             // The menu button starts hidden and is revealed only after claiming.
-            menuButton.onClick.AddListener(() => LevelManager.Instance?.GoToMenu());
+            menuButton.onClick.AddListener(() =>
+            {
+                // The panel closes as the menu opens, so it does not stay over the menu.
+                if (rewardPanel != null) rewardPanel.SetActive(false);
+                LevelManager.Instance?.GoToMenu();
+            });
         }
         if (rewardButton != null) rewardButton.onClick.AddListener(ClaimReward);
         if (menuButton != null) menuButton.gameObject.SetActive(false);

@@ -21,6 +21,9 @@ public class ProgressResetHandler : MonoBehaviour
 
         // 🔹 Сброс ежедневных заданий (timer + claimed state)
         SaveManager.Instance?.ResetAllDailyRewards();
+        // The tasks hold their state in memory too, loaded only when they first start.
+        foreach (DailyRewardManager task in Object.FindObjectsOfType<DailyRewardManager>(true))
+            task.ResetTimer();
 
         // 🔹 Сброс добычи игрока (кирка)
         PlayerMiningStats stats = PlayerMiningStats.Instance;
