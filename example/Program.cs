@@ -156,7 +156,7 @@ public static class Program
             }
         }
         AudioSource music = Named("SoundManager", false)?.GetComponent<AudioSource>();
-        Console.WriteLine($"music: {(music != null && music.isPlaying ? music.clip.name : "none")}");
+        Console.WriteLine(music != null && music.isPlaying ? $"music: {music.clip.name} at {music.volume.ToString("F2", CultureInfo.InvariantCulture)}" : "music: none");
         CinemachineCamera live = Object.FindObjectsOfType<CinemachineCamera>().OrderByDescending(c => c.Priority).FirstOrDefault();
         Console.WriteLine($"camera: {live?.name}");
         Console.WriteLine($"gnome: {Named("Gnome", false)?.transform.position}");

@@ -89,5 +89,9 @@ public class MagicPotionBehaviour : DiamondBehaviour
         {
             miningStats.SetMiningInterval(originalMiningInterval);
         }
+
+        // Restored once: a later cancel must not undo an upgrade bought after this buff.
+        originalMoveSpeed = 0f;
+        originalMiningInterval = 0f;
     }
 }

@@ -47,6 +47,8 @@ public class UpgradePanel : MonoBehaviour
                     // the balance is short.
                     if (GameManager.Instance.SpendDiamonds(cost))
                     {
+                        SoundManager.Instance?.PlaySFX(SoundManager.SFXType.UpgradePurchase);
+
                         int newLevel = level + 1;
                         GameManager.Instance.SetBootsLevel(newLevel); // ✅ записали в GameManager и сохранили
                         ApplyBoots(newLevel);
