@@ -25,14 +25,8 @@ namespace UnityEngine
         public static Vector2 operator -(Vector2 a) => -(N.Vector2)a;
         public static Vector2 operator *(Vector2 a, Vector2 b) => (N.Vector2)a * (N.Vector2)b;
         public static Vector2 operator *(Vector2 a, float d) => (N.Vector2)a * d;
-        public static Vector2 operator *(float d, Vector2 a) => (N.Vector2)a * d;
         public static Vector2 operator /(Vector2 a, Vector2 b) => (N.Vector2)a / (N.Vector2)b;
         public static Vector2 operator /(Vector2 a, float d) => (N.Vector2)a / d;
-        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).magnitude < 1e-5f;
-        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
-        public override bool Equals(object other) => other is Vector2 v && v == this;
-        public override int GetHashCode() => ((N.Vector2)this).GetHashCode();
-        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 
     public struct Vector3
@@ -69,9 +63,7 @@ namespace UnityEngine
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => (N.Vector3)a + (N.Vector3)b;
         public static Vector3 operator -(Vector3 a, Vector3 b) => (N.Vector3)a - (N.Vector3)b;
-        public static Vector3 operator -(Vector3 a) => -(N.Vector3)a;
         public static Vector3 operator *(Vector3 a, float d) => (N.Vector3)a * d;
-        public static Vector3 operator *(float d, Vector3 a) => (N.Vector3)a * d;
         public static Vector3 operator /(Vector3 a, float d) => (N.Vector3)a / d;
         public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
@@ -120,7 +112,6 @@ namespace UnityEngine
 
         public static Quaternion operator *(Quaternion a, Quaternion b) => (N.Quaternion)a * (N.Quaternion)b;
         public static Vector3 operator *(Quaternion q, Vector3 v) => N.Vector3.Transform(v, q);
-        public override string ToString() => $"({x:F3}, {y:F3}, {z:F3}, {w:F3})";
     }
 
     public static class Mathf

@@ -17,7 +17,6 @@ namespace UnityEngine
         public Transform parent
         {
             get => parentTransform;
-            set => SetParent(value);
         }
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
