@@ -70,8 +70,9 @@ public class RuleTests
     [Fact]
     public void Restart_RemovesThrownDiamondsAndRestoresTheGemsTheSubLevelWasEnteredWith()
     {
-        var game = new Game(Game.Returning).Run("wait 1\ntap PlayButton\nwait 1\n" + Game.WalkToFinish + Game.MineBoth +
-            "wait 42\ntap ReviveButton\nwait 1\nscreen\n" + Game.WalkToFinish + "screen\n");
+        // Mined from the edge of its reach, the ore throws most diamonds beyond the gnome's pickup reach.
+        var game = new Game(Game.Returning).Run("wait 1\ntap PlayButton\nwait 1\n" + Game.WalkToFinish +
+            "move 0 1 0.7\nwait 7\nmove 0 1 1\nwait 52\ntap ReviveButton\nwait 1\nscreen\n" + Game.WalkToFinish + "screen\n");
         Assert.Contains("level World1-2(Clone)", game.Screen(0));
         Assert.DoesNotContain("Diamond(Clone)", game.Screen(0));
         Assert.Contains("  DiamondOre (0.00, 0.00, 8.00) fill 0.00", game.Screen(0));
@@ -89,5 +90,13 @@ public class RuleTests
         Assert.InRange(z[0] - z[1], 4.15f, 4.35f);
         Assert.InRange(z[1] - z[2], 4.15f, 4.35f);
         Assert.InRange(z[2] - z[3], 3.7f, 3.9f);
+    }
+
+    [Fact]
+    public void Potion_ItsEndDoesNotUndoAnUpgradeBoughtLater()
+    {
+        var game = new Game(Game.Returning + ",\"Diamonds\":100").Run("wait 1\ntap PlayButton\nwait 1\nmove 0 1 2.8\nwait 61\ntap ExitButton\nwait 1\n" +
+            "tap BootsBuyButton\ntap PlayButton\nwait 1\nwait 61\ntap ReviveButton\nwait 1\nmove 0 1 1\nscreen\n");
+        Assert.InRange(Game.Gnome(game.Screen(0))[2], 4.45f, 4.65f);
     }
 }
