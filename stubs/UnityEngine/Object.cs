@@ -165,6 +165,7 @@ namespace UnityEngine
         internal readonly MonoBehaviour owner;
         internal readonly IEnumerator routine;
         internal float resumeAt;
+        internal int steppedInFrame;
         internal bool done;
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
