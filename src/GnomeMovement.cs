@@ -48,6 +48,7 @@ public class GnomeMovement : MonoBehaviour
     private float currentSpeed;
     private Vector3 moveDirection;   // normalized direction (zero when idle)
     private bool isMoving;
+    private Vector3 fallVelocity;    // builds up under gravity until the gnome stands on the ground
 
     private void Awake()
     {
@@ -98,6 +99,7 @@ public class GnomeMovement : MonoBehaviour
         else
         {
             // ---- Stopping ----
+            moveDirection = Vector3.zero;
             if (isMoving)
             {
                 isMoving = false;
@@ -114,9 +116,11 @@ public class GnomeMovement : MonoBehaviour
 
         // ---- Move (gravity always applied) ----
         Vector3 finalVelocity = moveDirection * currentSpeed;
-        // Gravity is added as a single frame's worth of velocity and never accumulates, so falling
-        // speed stays constant, e.g. 9.81 × 0.016 ≈ 0.16 units/s at 60 fps.
-        finalVelocity += Physics.gravity * Time.deltaTime;
+        // Gravity accumulates while airborne, so a fall speeds up, and starts again from rest on
+        // the ground.
+        if (characterController.isGrounded) fallVelocity = Vector3.zero;
+        fallVelocity += Physics.gravity * Time.deltaTime;
+        finalVelocity += fallVelocity;
 
         // Move takes a displacement, hence the second multiply by deltaTime.
         characterController.Move(finalVelocity * Time.deltaTime);

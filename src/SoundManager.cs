@@ -86,9 +86,9 @@ public class SoundManager : MonoBehaviour, IGameModule
             case MusicType.Defeat: clip = defeatMusic; break;
         }
 
-        // Requesting the track already loaded does not restart it; unassigned clips are ignored
-        // and the current music keeps playing.
-        if (clip == null || clip == musicSource.clip) return;
+        // Requesting the track already playing does not restart it; a stopped one starts again.
+        // Unassigned clips are ignored and the current music keeps playing.
+        if (clip == null || (clip == musicSource.clip && musicSource.isPlaying)) return;
 
         musicSource.clip = clip;
         // Volume is applied only when a new track starts; use SetMusicVolume to change it

@@ -1,9 +1,10 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the jobs rest on: prices and caps, unlocks, task timers, the level timer, restarts and the potion.</summary>
+/// <summary>The rules the jobs rest on: prices and caps, unlocks, task timers, the level timer, restarts, the potion, gravity and the music.</summary>
 public class RuleTests
 {
     [Fact]
@@ -99,4 +100,36 @@ public class RuleTests
             "tap BootsBuyButton\ntap PlayButton\nwait 1\nwait 61\ntap ReviveButton\nwait 1\nmove 0 1 1\nscreen\n");
         Assert.InRange(Game.Gnome(game.Screen(0))[2], 4.45f, 4.65f);
     }
+
+    [Fact]
+    public void Gnome_FallingFromTwoUnitsLandsWithinASecond()
+    {
+        GameObject stick = new GameObject("Joystick");
+        stick.SetActive(false);
+        GameObject gnome = new GameObject("Gnome", typeof(CharacterController));
+        gnome.SetActive(false);
+        Wire(gnome.AddComponent<GnomeMovement>(), "joystick", stick.AddComponent<FloatingJoystick>());
+        gnome.transform.position = new Vector3(0, 2, 0);
+        gnome.SetActive(true);
+
+        for (int i = 0; i < 60; i++) Host.RunFrame();
+        Assert.Equal(0f, gnome.transform.position.y);
+    }
+
+    [Fact]
+    public void Music_AStoppedTrackPlaysAgainWhenRequested()
+    {
+        GameObject go = new GameObject("SoundManager", typeof(AudioSource));
+        SoundManager sound = go.AddComponent<SoundManager>();
+        Wire(sound, "menuMusic", AudioClip.Create("menuMusic", 1, 1, 44100, false));
+
+        sound.PlayMusic(SoundManager.MusicType.Menu);
+        sound.StopMusic();
+        sound.PlayMusic(SoundManager.MusicType.Menu);
+        Assert.True(go.GetComponent<AudioSource>().isPlaying);
+    }
+
+    /// <summary>Sets a serialized private field, as the Inspector does.</summary>
+    private static void Wire(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 }

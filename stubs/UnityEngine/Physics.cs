@@ -29,12 +29,16 @@ namespace UnityEngine
         public float radius = 0.5f;
         internal override float Radius => radius;
 
+        /// <summary>Whether the last Move ended on the ground.</summary>
+        public bool isGrounded { get; private set; }
+
         /// <summary>Moves by motion and rests on the ground at y = 0.</summary>
         public void Move(Vector3 motion)
         {
             if (!enabled) return;
             Vector3 position = transform.position + motion;
-            if (position.y < 0f) position.y = 0f;
+            isGrounded = position.y <= 0f;
+            if (isGrounded) position.y = 0f;
             transform.position = position;
         }
     }
