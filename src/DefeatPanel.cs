@@ -10,6 +10,8 @@ public class DefeatPanel : MonoBehaviour
 
     [SerializeField] private float exitButtonDelay = 3f;
 
+    private Tween exitButtonDelayCall;
+
     private void Awake()
     {
         panel.SetActive(false);
@@ -23,12 +25,14 @@ public class DefeatPanel : MonoBehaviour
     {
         panel.SetActive(true);
         reviveButton.gameObject.SetActive(true);
-        // Hidden again on each Show so the exit button waits out the delay every time.
+        // Hidden again on each Show, and an earlier Show's delay cancelled, so the exit button waits
+        // out the delay every time.
         exitButton.gameObject.SetActive(false);
+        exitButtonDelayCall?.Kill();
 
         // Unscaled time, so the exit button still appears while the game is paused at time scale
         // zero.
-        DOVirtual.DelayedCall(exitButtonDelay, () =>
+        exitButtonDelayCall = DOVirtual.DelayedCall(exitButtonDelay, () =>
         {
             exitButton.gameObject.SetActive(true);
         }, ignoreTimeScale: true).SetUpdate(true);

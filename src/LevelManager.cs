@@ -146,8 +146,6 @@ public class LevelManager : MonoBehaviour
 
     public void StartWorld(int worldIndex)
     {
-        SoundManager.Instance?.PlayMusic(SoundManager.MusicType.Game);
-
         if (worldIndex < 0 || worldIndex >= worlds.Length)
             return;
 
@@ -157,6 +155,8 @@ public class LevelManager : MonoBehaviour
             Debug.Log("Мир заблокирован");
             return;
         }
+        SoundManager.Instance?.PlayMusic(SoundManager.MusicType.Game);
+
         isTutorialLevel = false;
         currentWorldIndex = worldIndex;
         currentSubLevelIndex = 0;

@@ -122,8 +122,8 @@ public class SimpleCameraController : MonoBehaviour
         }
 
         noise.AmplitudeGain = amplitude;
-        // Repeated shakes each schedule their own stop, so an earlier shorter one can end a later
-        // longer shake.
+        // A new shake replaces the stop an earlier one scheduled, so that stop cannot cut it short.
+        CancelInvoke(nameof(StopShake));
         Invoke(nameof(StopShake), duration);
     }
 
