@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Holds diamonds and upgrade levels and raises a change event on every setter, including setting

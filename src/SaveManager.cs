@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Persists GameManager state in PlayerPrefs and stores daily reward state under saveKey plus

@@ -1,6 +1,5 @@
 using Unity.Cinemachine;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Keeps menu and game virtual cameras on priorities 100 and 0 so the brain blends to whichever is

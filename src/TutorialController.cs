@@ -2,8 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using System.Collections.Generic;
-using DG.Tweening;
-using UnityEngine.Events;
 
 /// <summary>
 /// Dims the menu and walks through steps on each click, punching a hole over each highlighted

@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 
 /// <summary>
 /// Singleton that keeps per-world completed and unlocked flags in PlayerPrefs under keys

@@ -1,6 +1,5 @@
 // A stand-in for Unity's physics, as much as the game's scripts ask of it: Unity is not on these
 // machines. Colliders are spheres, the ground is flat at y = 0, and nothing is simulated as a body.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
