@@ -112,7 +112,7 @@ public class BasePickaxeBehavior : MonoBehaviour
 
         // With the defaults, the thrust target is the rest position plus 0.15 along local Z. A
         // zero thrustAxis normalizes to zero, so there is no thrust.
-        Vector3 thrustOffset = defaultLocalPosition + thrustAxis.normalized * thrustDistance;
+        Vector3 thrustPosition = defaultLocalPosition + thrustAxis.normalized * thrustDistance;
 
         swingSequence = DOTween.Sequence();
 
@@ -134,7 +134,7 @@ public class BasePickaxeBehavior : MonoBehaviour
         );
         // Join runs the thrust alongside the swing rotation rather than after it.
         swingSequence.Join(
-            transform.DOLocalMove(thrustOffset, swingTime).SetEase(thrustEase)
+            transform.DOLocalMove(thrustPosition, swingTime).SetEase(thrustEase)
         );
 
         swingSequence.Append(

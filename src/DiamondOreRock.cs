@@ -33,18 +33,18 @@ public class DiamondOreRock : OreRock
 
         for (int i = 0; i < count; i++)
         {
-            DiamondBehaviour d = pool.Get();
+            DiamondBehaviour diamond = pool.Get();
             // Thrown diamonds join the level, so a restart returns them to the pool and leaving the
             // level takes them with it.
-            d.transform.SetParent(transform.parent);
+            diamond.transform.SetParent(transform.parent);
             Vector3 offset = Random.insideUnitSphere * spawnRadius;
             // Flattening y keeps drops on the rock's ground plane; the radius then ranges from 0
             // to spawnRadius.
             offset.y = 0f;
             Vector3 targetPos = transform.position + offset;
             // Each diamond starts at the rock centre and is sent outward to targetPos by Setup.
-            d.transform.position = transform.position;
-            d.Setup(true, targetPos);
+            diamond.transform.position = transform.position;
+            diamond.Setup(true, targetPos);
         }
     }
 }

@@ -70,13 +70,13 @@ public class GnomeGraphics : MonoBehaviour
         // Playback runs at 1 when standing still and at 1.5 when moving at base speed.
         animator.SetFloat(ANIM_MULTIPLIER, 1f + speedRatio * 0.5f);
 
-        Vector3 localDir = movement.MoveDirection;
+        Vector3 moveDir = movement.MoveDirection;
         // Very small directions are zeroed so that noise does not twitch the blend tree.
-        if (localDir.sqrMagnitude > 0.01f)
+        if (moveDir.sqrMagnitude > 0.01f)
         {
             // World movement direction is converted into the gnome's local frame, so MoveX is
             // strafe and MoveY is forward.
-            Vector3 localMoveDir = transform.InverseTransformDirection(localDir);
+            Vector3 localMoveDir = transform.InverseTransformDirection(moveDir);
             animator.SetFloat(MOVEX, localMoveDir.x);
             animator.SetFloat(MOVEY, localMoveDir.z);
         }

@@ -91,8 +91,8 @@ public class OreRock : MonoBehaviour
         if (cachedPool != null && cachedMainCamera != null)
         {
             Vector3 spawnPos = damageSpawnPoint != null ? damageSpawnPoint.position : transform.position;
-            FloatingDamageText ft = cachedPool.Get();
-            ft.ShowDamage(damage, spawnPos, cachedMainCamera);
+            FloatingDamageText damageText = cachedPool.Get();
+            damageText.ShowDamage(damage, spawnPos, cachedMainCamera);
         }
 
         Shake();

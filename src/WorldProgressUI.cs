@@ -44,13 +44,13 @@ public class WorldProgressUI : MonoBehaviour
             // as locked.
             bool isCurrent = !isCompleted && isUnlocked && (i == currentWorldIndex);
 
-            var obj = worlds[i];
-            if (obj.completed != null)
-                obj.completed.SetActive(isCompleted);
-            if (obj.current != null)
-                obj.current.SetActive(isCurrent);
-            if (obj.locked != null)
-                obj.locked.SetActive(!isCompleted && !isCurrent);
+            var world = worlds[i];
+            if (world.completed != null)
+                world.completed.SetActive(isCompleted);
+            if (world.current != null)
+                world.current.SetActive(isCurrent);
+            if (world.locked != null)
+                world.locked.SetActive(!isCompleted && !isCurrent);
         }
     }
 }
