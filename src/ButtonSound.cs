@@ -27,8 +27,7 @@ public class ButtonSound : MonoBehaviour, IPointerEnterHandler, IPointerExitHand
         // scale.
         originalScale = transform.localScale;
 
-        Button btn = GetComponent<Button>();
-        btn.onClick.AddListener(OnClick);
+        GetComponent<Button>().onClick.AddListener(OnClick);
     }
 
     private void OnClick()

@@ -9,7 +9,6 @@ public class WorldProgressUI : MonoBehaviour
         public GameObject completed;
         public GameObject current;
         public GameObject locked;
-        public WorldStateObjects() { }
     }
 
     [SerializeField] private WorldStateObjects[] worlds;
