@@ -193,7 +193,7 @@ public class PlayerMiningStats : MonoBehaviour
         miningInterval = Mathf.Max(0.05f, newInterval);
     }
 
-    /// <summary>채굴 간격 설정 (업그레이드 시 UpgradeManager에서 호출)</summary>
+    /// <summary>Sets the mining interval; the potion calls this to apply its buff and to undo it.</summary>
     public void SetMiningInterval(float newInterval)
     {
         miningInterval = Mathf.Max(0.05f, newInterval);
